@@ -235,7 +235,7 @@ public class GamePlayMedium : MonoBehaviour {
         {
             // Turn speed ramps while the button is held, adding 0.005 degrees per step. It reaches
             // about 1.5 degrees per step after roughly 300 steps.
-            ball.transform.Rotate(ball.transform.rotation.x, -aimSpeedMultiplier, ball.transform.rotation.z);
+            ball.transform.Rotate(0, -aimSpeedMultiplier, 0);
 
             if (aimSpeedMultiplier <= 1.5f)
             {
@@ -245,7 +245,7 @@ public class GamePlayMedium : MonoBehaviour {
 
         if (aimRight && !ballIsMoving)
         {
-            ball.transform.Rotate(ball.transform.rotation.x, aimSpeedMultiplier, ball.transform.rotation.z);
+            ball.transform.Rotate(0, aimSpeedMultiplier, 0);
 
             if (aimSpeedMultiplier <= 1.5f)
             {
@@ -530,9 +530,10 @@ public class GamePlayMedium : MonoBehaviour {
 
             Social.ReportScore(totalScore, leaderboardMediumHighScores, success =>
             {
-                // attempts is one field shared by all three reports and is never reset. After 20
-                // failed retries in total, retrying stops for the rest of this scene.
-                while (success == false && attempts < 20)
+                // A failed report is retried once, as the answer may come later. attempts is one field
+                // shared by all three reports and is never reset. After 20 failed retries in total,
+                // retrying stops for the rest of this scene.
+                if (success == false && attempts < 20)
                 {
                     Social.ReportScore(totalScore, leaderboardMediumHighScores, success1 =>
                     {
@@ -550,7 +551,7 @@ public class GamePlayMedium : MonoBehaviour {
 
             Social.ReportScore(aces, leaderboardAces, success =>
             {
-                while (success == false && attempts < 20)
+                if (success == false && attempts < 20)
                 {
                     Social.ReportScore(aces, leaderboardAces, success1 =>
                     {
@@ -568,7 +569,7 @@ public class GamePlayMedium : MonoBehaviour {
 
             Social.ReportScore(roundsCompleted, leaderboardRoundsCompleted, success =>
             {
-                while (success == false && attempts < 20)
+                if (success == false && attempts < 20)
                 {
                     Social.ReportScore(roundsCompleted, leaderboardRoundsCompleted, success1 =>
                     {

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GooglePlayGames;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
 
@@ -268,6 +270,31 @@ public class JobTests : IDisposable
         Assert.Equal(new[] { "ACHIEVEMENT_ACE_ID", "ACHIEVEMENT_5_ACES_ID", "ACHIEVEMENT_10_ACES_ID", "ACHIEVEMENT_100_ACES_ID" }.Order(),
             board.achievements.Keys.Order());
         Assert.Equal(18, board.achievements["ACHIEVEMENT_100_ACES_ID"]);
+
+        // A service that answers later, and says no: each score is retried once, and the game goes on.
+        var late = new LateRefusals();
+        Social.Active = late;
+        Run("tap SubmitScores");
+        foreach (var answer in late.answers.ToList()) answer(false);
+        Assert.Equal(6, late.reports);
+    }
+
+    /// <summary>A signed-in service whose score reports fail, answered only when the test says so.</summary>
+    class LateRefusals : ISocialPlatform, ILocalUser
+    {
+        public readonly List<Action<bool>> answers = new List<Action<bool>>();
+        public int reports;
+        public ILocalUser localUser => this;
+        public bool authenticated => true;
+        public void Authenticate(Action<bool> callback) => callback(true);
+        public void ShowAchievementsUI() { }
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback) { }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            if (++reports > 100) throw new InvalidOperationException("the game keeps reporting without waiting for an answer");
+            answers.Add(callback);
+        }
     }
 
     [Fact]
