@@ -276,14 +276,13 @@ public class JobTests : IDisposable
         Social.Active = late;
         Run("tap SubmitScores");
         foreach (var answer in late.answers.ToList()) answer(false);
-        Assert.Equal(6, late.reports);
+        Assert.Equal(6, late.answers.Count);
     }
 
     /// <summary>A signed-in service whose score reports fail, answered only when the test says so.</summary>
     class LateRefusals : ISocialPlatform, ILocalUser
     {
         public readonly List<Action<bool>> answers = new List<Action<bool>>();
-        public int reports;
         public ILocalUser localUser => this;
         public bool authenticated => true;
         public void Authenticate(Action<bool> callback) => callback(true);
@@ -292,7 +291,7 @@ public class JobTests : IDisposable
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (++reports > 100) throw new InvalidOperationException("the game keeps reporting without waiting for an answer");
+            if (answers.Count >= 100) throw new InvalidOperationException("the game keeps reporting without waiting for an answer");
             answers.Add(callback);
         }
     }
