@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of the game (../shared/JOBS.md), played through the host's scenes and commands from the menu,
+/// One test a job of the game, played through the host's scenes and commands from the menu,
 /// then the rules that the jobs rest on. The scripts keep statics, so these run one at a time in one class.
 /// </summary>
 public class JobTests : IDisposable
@@ -66,7 +66,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M1_StartSignsInAndHidesTheBoughtRemoveAdsButton()
+    public void StartSignsInAndHidesTheBoughtRemoveAdsButton()
     {
         Assert.Same(PlayGamesPlatform.Instance, Social.Active);
         Assert.True(Social.localUser.authenticated);
@@ -77,7 +77,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M2_PlayShowsCoursesAndSelectModePicksOne()
+    public void PlayShowsCoursesAndSelectModePicksOne()
     {
         Run("tap Play");
         Assert.True(Shown(Menu.selectCoursePanel));
@@ -88,7 +88,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M3_LoadNormalStartsTheChosenCourseAtHole1OrReloadsTheMenu()
+    public void LoadNormalStartsTheChosenCourseAtHole1OrReloadsTheMenu()
     {
         var menu = Menu;
         Run("tap LoadNormal");
@@ -100,7 +100,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M4_PracticeReplaysTheChosenHoleUnscored()
+    public void PracticeReplaysTheChosenHoleUnscored()
     {
         Run("tap Play", "tap SelectMode 2", "tap Practice");
         Assert.True(Shown(Menu.holesPanel));
@@ -116,7 +116,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M5_RecordsNeedSignInAndShowWhatWasReported()
+    public void RecordsNeedSignInAndShowWhatWasReported()
     {
         Run("tap Records", "tap showLeaderboards", "tap showAchievements");
         Assert.True(Shown(Menu.recordsPanel));
@@ -131,14 +131,14 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M6_RateAndMoreOpenTheStorePages()
+    public void RateAndMoreOpenTheStorePages()
     {
         Run("tap Rate", "tap More");
         Assert.Equal(2, Count("Application.OpenURL: market://"));
     }
 
     [Fact]
-    public void M7_BackKeyAsksToQuitAndNoHidesEveryPanel()
+    public void BackKeyAsksToQuitAndNoHidesEveryPanel()
     {
         Run("tap Play", "key Escape");
         Assert.True(Shown(Menu.quitPanel));
@@ -153,7 +153,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void M8_RemoveAdsFailsWhileTheStoreAnswersUnpaid()
+    public void RemoveAdsFailsWhileTheStoreAnswersUnpaid()
     {
         Run("tap RemoveAds");
         Assert.True(Menu.removeadsbutton.gameObject.activeSelf);
@@ -161,7 +161,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G1_TheBallStandsOnHole1sTee()
+    public void TheBallStandsOnHole1sTee()
     {
         Course(2);
         Assert.IsType<GamePlayMedium>(Play);
@@ -171,7 +171,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G2_AimTurnsFasterWhileHeldUpTo1Point5DegreesAStep()
+    public void AimTurnsFasterWhileHeldUpTo1Point5DegreesAStep()
     {
         Course(2);
         Run("tap aimLeftfnc true");
@@ -185,7 +185,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G3_SecondPowerTapShootsAlongTheFacingAndTapsWhileRollingAreIgnored()
+    public void SecondPowerTapShootsAlongTheFacingAndTapsWhileRollingAreIgnored()
     {
         Course(2);
         Run("tap powerFunction", "wait 1");
@@ -217,7 +217,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G4_ControlsHideWhileTheBallMovesAndReturnHalfASecondAfter()
+    public void ControlsHideWhileTheBallMovesAndReturnHalfASecondAfter()
     {
         Course(2);
         Run("tap powerFunction", "wait 1", "tap powerFunction");
@@ -233,7 +233,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G5_OutOfBoundsReturnsTheBallWithAPenaltyStroke()
+    public void OutOfBoundsReturnsTheBallWithAPenaltyStroke()
     {
         Course(2);
         Run("tap powerFunction", "wait 1", "tap powerFunction", "terrain", "wait 3");
@@ -243,7 +243,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G6_HoleInScoresOnceAndStartsTheNextHole()
+    public void HoleInScoresOnceAndStartsTheNextHole()
     {
         Course(2);
         Run("tap powerFunction", "tap powerFunction", "hole", "hole");
@@ -257,7 +257,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G7_RoundEndSavesAndReportsScoresAndAceAchievements()
+    public void RoundEndSavesAndReportsScoresAndAceAchievements()
     {
         Course(2);
         Holes(18, 18);
@@ -319,7 +319,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G8_AdsStartAtHoles8And17AndPlayBeforeHole10AndAtRoundEnd()
+    public void AdsStartAtHoles8And17AndPlayBeforeHole10AndAtRoundEnd()
     {
         Course(2);
         Holes(7);
@@ -353,7 +353,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G9_PlayAgainClearsTheCardAndStartsHole1()
+    public void PlayAgainClearsTheCardAndStartsHole1()
     {
         Course(2);
         Holes(18);
@@ -367,7 +367,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G10_ScorecardTogglesAndCamerasCycle()
+    public void ScorecardTogglesAndCamerasCycle()
     {
         Course(2);
         Run("tap showScorecard");
@@ -383,7 +383,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G11_BackKeyAsksToQuitAndHomeGoesToTheMenu()
+    public void BackKeyAsksToQuitAndHomeGoesToTheMenu()
     {
         Course(2);
         Run("key Escape");
@@ -397,7 +397,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void G12_RemoveAdsFromTheCourseFailsWhileUnpaid()
+    public void RemoveAdsFromTheCourseFailsWhileUnpaid()
     {
         Course(2);
         Run("tap RemoveAds");
@@ -406,7 +406,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void R1_TheAerialCameraCirclesItsTargetFacingIt()
+    public void TheAerialCameraCirclesItsTargetFacingIt()
     {
         Course(2);
         Run("tap switchCamera");
